@@ -10,7 +10,7 @@ public static class Program
 {
     static string Names(IEnumerable<UnityEngine.Object> assets)
     {
-        return string.Join(" ", assets.Select(asset => asset.name));
+        return string.Join(" ", assets.Select(asset => asset.name)) + " (" + assets.Count() + ")";
     }
 
     static void Show(string step)
@@ -32,7 +32,7 @@ public static class Program
         Host.Menu();
         Host.mod.OnSceneWasLoaded(0, "MainMenu");
         Host.Frames(12);
-        Show("MainMenu, 1.5 s after load, colour grading " + (Host.mod.colorGrading?.ToString() ?? "none"));
+        Show("MainMenu, 1.5 s after load, colour grading " + (Host.mod.colorGrading == null ? "none" : "on"));
         Texts();
 
         Host.Level();
@@ -42,9 +42,9 @@ public static class Program
         Show("Level1, 1.5 s after load, saturation " + grading.saturation.value + ", contrast " + grading.contrast.value + ", hue shift " + grading.hueShift.value);
         Texts();
         var player = Controls.Instance;
-        Console.WriteLine("Controls: " + Names(new[] { player.healthpackPickupSound, player.jetPackPickupSound, player.taserAmmoPickupSound, player.healSound, player.dodgeSound, player.gunPickupSound })
-            + "; jump " + Names(player.jumpSounds) + "; death " + Names(player.deathSounds) + "; hurt " + Names(player.hurtSounds) + "; layered music " + player.useLayeredMusic + " " + MusicManager.Instance.useLayeredMusic);
-        Console.WriteLine("TimeManipulator: " + TimeManipulator.Instance.m_loopSound.name + "; GunController: " + Names(GunController.Instance.shootSounds) + "; hyper " + Names(GunController.Instance.hyperShotSounds));
+        Console.WriteLine("Controls healthpack, jetpack, taser ammo, heal, dodge, gun pickup: " + Names(new[] { player.healthpackPickupSound, player.jetPackPickupSound, player.taserAmmoPickupSound, player.healSound, player.dodgeSound, player.gunPickupSound })
+            + "; jump: " + Names(player.jumpSounds) + "; death: " + Names(player.deathSounds) + "; hurt: " + Names(player.hurtSounds) + "; layered music: " + player.useLayeredMusic + ", MusicManager's " + MusicManager.Instance.useLayeredMusic);
+        Console.WriteLine("TimeManipulator loop: " + TimeManipulator.Instance.m_loopSound.name + "; GunController shots: " + Names(GunController.Instance.shootSounds) + "; hyper shots: " + Names(GunController.Instance.hyperShotSounds));
         var awp = Host.mod.awp.transform;
         Console.WriteLine("AWP under " + awp.parent.gameObject.name + " at " + awp.localPosition + ", scale " + awp.localScale);
         foreach (var part in awp.children)

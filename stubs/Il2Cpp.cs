@@ -24,7 +24,7 @@ namespace Il2CppTMPro
     {
         public TMP_FontAsset font;
         public string text;
-        public float fontSize;
+        public float fontSize = 36;
     }
 }
 
