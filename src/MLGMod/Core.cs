@@ -64,7 +64,7 @@ namespace MLGMod
         {
             curSceneName = sceneName;
 
-            MelonCoroutines.Start(coroutine());
+            MelonCoroutines.Start(SwapOST());
             if (Camera.main != null)
             {
                 var profile = Camera.main.GetComponent<UnityEngine.Rendering.PostProcessing.PostProcessLayer>().forcedVolume.profile;
@@ -166,7 +166,7 @@ namespace MLGMod
 
         public GameObject awp;
 
-        private IEnumerator coroutine()
+        private IEnumerator SwapOST()
         {
             yield return new WaitForSeconds(0.5f);
             LoadAudioFile();
@@ -282,7 +282,7 @@ namespace MLGMod
 
             yield return new WaitForSecondsRealtime(3.75f);
 
-            MelonCoroutines.Start(coroutine());
+            MelonCoroutines.Start(SwapOST());
         }
 
         public UnityEngine.Rendering.PostProcessing.ColorGrading colorGrading = null;
