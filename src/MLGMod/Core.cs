@@ -51,11 +51,11 @@ namespace MLGMod
 
         public override void OnInitializeMelon()
         {
-            base.LoggerInstance.Msg("Initialized.");
+            LoggerInstance.Msg("Initialized.");
             string muhBundlePath = Path.Combine(Directory.GetParent(Application.dataPath).FullName, "Mods", "mlg", "mlg");
             il2cppAssetBundle = Il2CppAssetBundleManager.LoadFromFile(muhBundlePath);
 
-            base.LoggerInstance.Msg("Loaded asset bundle at: " + muhBundlePath);
+            LoggerInstance.Msg("Loaded asset bundle at: " + muhBundlePath);
         }
 
         public float updateText = 0;
