@@ -234,8 +234,7 @@ namespace MLGMod
         {
             LoggerInstance.Msg("Loading audio file...");
 
-            AudioClip newOST = il2cppAssetBundle.Load<AudioClip>("mlg");
-            ostClip = newOST;
+            ostClip = il2cppAssetBundle.Load<AudioClip>("mlg");
 
             LoggerInstance.Msg("Audio file loaded!");
         }
