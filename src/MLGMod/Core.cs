@@ -77,7 +77,7 @@ namespace MLGMod
             }
 
             if (sceneName.Contains("Level"))
-                {
+            {
                 //sound effects
 
                 AudioClip healthpackSound = il2cppAssetBundle.Load<AudioClip>("wow");
